@@ -1,0 +1,15 @@
+public class Text
+{
+	public Text()
+	{
+	}
+
+	public static string TrimR(string text, int NumofCharacters)
+	{
+		// When asked to cut as many characters as the string holds or more, the text comes back
+		// unchanged.
+		if (NumofCharacters < text.Length)
+			return text.Substring(0, text.Length - NumofCharacters);
+		return text;
+	}
+}
