@@ -104,10 +104,11 @@ public class SQL
 				string vals = "(";
 				for (int i = 0; i < columns.Count; i++)
 				{
-					// Column names containing a space are wrapped in brackets, and the list entry
+					// Column names containing a space, not yet in brackets or back quotes, are
+					// wrapped in brackets, and the list entry
 					// is replaced in place, so the caller's list is changed.
 					if (columns[i].ToString().Contains(" "))
-						if (!columns[i].ToString().Contains("[") || !columns[i].ToString().Contains("`"))
+						if (!columns[i].ToString().Contains("[") && !columns[i].ToString().Contains("`"))
 							columns[i] = "[" + columns[i] + "]";
 					cols = cols + columns[i].ToString() + ", ";
 					// Strings are quoted with embedded quotes doubled (O'Brien becomes
@@ -141,7 +142,7 @@ public class SQL
 				for (int i = 0; i < columns.Count; i++)
 				{
 					if (columns[i].ToString().Contains(" "))
-						if (!columns[i].ToString().Contains("[") || !columns[i].ToString().Contains("`"))
+						if (!columns[i].ToString().Contains("[") && !columns[i].ToString().Contains("`"))
 							columns[i] = "[" + columns[i] + "]";
 					if (values[i] is string)
 						setstuff += columns[i].ToString() + " = '" + values[i].ToString().Replace("'", "''") + "', ";
@@ -166,7 +167,7 @@ public class SQL
 				foreach (object column in columns)
 					if (column is string)
 					{
-						if (column.ToString().Contains(" ") && (!column.ToString().Contains("[") || !column.ToString().Contains("`")))
+						if (column.ToString().Contains(" ") && (!column.ToString().Contains("[") && !column.ToString().Contains("`")))
 							command += "[" + column.ToString() + "], ";
 						else
 							command += column.ToString() + ", ";
@@ -193,13 +194,14 @@ public class SQL
 	}
 
 	/// <summary>
-	/// Uses the same quoting rules as SQL_Builder for a single value, but has no DBNull case, so
-	/// DBNull falls through to ToString().
+	/// Uses the same quoting rules as SQL_Builder for a single value.
 	/// </summary>
 	public static string FormatValueForSQL(object value)
 	{
 		if (value is string)
 			return "'" + value.ToString().Replace("'", "''") + "'";
+		if (value is DBNull)
+			return "NULL";
 		if (value is bool)
 		{
 			if (Convert.ToBoolean(value))
@@ -305,7 +307,12 @@ public class SQL
 		{
 			joinedtables += "(";
 		}
-		return "";
+		// SQLite refuses a bare OUTER JOIN, so OUTER is written as LEFT OUTER.
+		string join = type == Joins.OUTER ? "LEFT OUTER" : type.ToString();
+		joinedtables += tables[0].Text + ")";
+		for (int i = 1; i < tables.Count; i++)
+			joinedtables += " " + join + " JOIN " + tables[i].Text + ")";
+		return joinedtables;
 	}
 
 	/// <summary>

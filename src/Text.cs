@@ -6,9 +6,8 @@ public class Text
 
 	public static string TrimR(string text, int NumofCharacters)
 	{
-		// When asked to cut as many characters as the string holds or more, the text comes back
-		// unchanged.
-		if (NumofCharacters < text.Length)
+		// When asked to cut more characters than the string holds, the text comes back unchanged.
+		if (NumofCharacters <= text.Length)
 			return text.Substring(0, text.Length - NumofCharacters);
 		return text;
 	}

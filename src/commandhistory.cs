@@ -3,12 +3,12 @@ public class commandhistory
 	System.Collections.ArrayList commands = new System.Collections.ArrayList();
 	int current = 0;
 	/// <summary>
-	/// Holds at most 50 entries: when a 51st is added, the entry at index 50 is removed. Each add
-	/// resets the browse position to index 0.
+	/// Holds at most 50 entries, the newest at index 0: when a 51st is added, the oldest is
+	/// removed. Each add resets the browse position to index 0.
 	/// </summary>
 	public void add(string command)
 	{
-		commands.Add(command);
+		commands.Insert(0, command);
 		if (commands.Count > 50)
 			commands.RemoveAt(50);
 		current = 0;

@@ -31,11 +31,9 @@ public class controls
 					case _FindReplaceMethod.RegularExpression:
 						if (row.Cells[col.Name].Value is string)
 						{
-							// The match test ignores case but Regex.Replace is case-sensitive, so
-							// a cell can be selected yet left unchanged.
 							if (Regex.IsMatch(row.Cells[col.Name].Value.ToString(), find, RegexOptions.IgnoreCase))
 								row.Cells[col.Name].Selected = true;
-							row.Cells[col.Name].Value = Regex.Replace(row.Cells[col.Name].Value.ToString(), find, replace);
+							row.Cells[col.Name].Value = Regex.Replace(row.Cells[col.Name].Value.ToString(), find, replace, RegexOptions.IgnoreCase);
 						}
 						break;
 				}

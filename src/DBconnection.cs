@@ -1,0 +1,4 @@
+public class DBconnection
+{
+	public string conn1;
+}
