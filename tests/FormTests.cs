@@ -7,11 +7,6 @@ using Xunit;
 
 public class FormTests
 {
-	static string TempFile(string extension)
-	{
-		return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
-	}
-
 	[Fact]
 	public void HistoryBrowsesBackAndForth()
 	{
@@ -43,7 +38,7 @@ public class FormTests
 	[Fact]
 	public void GridIsExportedToCSV()
 	{
-		string file = TempFile(".csv");
+		string file = SQLTests.TempFile(".csv");
 		Assert.Equal("", new export().csv(Grid(new object[] { "a,\"b\"", 3 }, new object[] { null, "" }), file));
 		Assert.Equal(new[] { "name,n", "\"a,\"\"b\"\"\",3", "" }, File.ReadAllLines(file));
 		Assert.NotEqual("", new export().csv(Grid(), "/missing/folder/x.csv"));
@@ -52,7 +47,7 @@ public class FormTests
 	[Fact]
 	public void TableIsExportedToXMLAppendingOnlyWhenAsked()
 	{
-		string file = TempFile(".xml");
+		string file = SQLTests.TempFile(".xml");
 		DataTable t = new DataTable("t");
 		t.Columns.Add("a");
 		t.Rows.Add("1");
@@ -79,7 +74,7 @@ public class FormTests
 	public void DatabaseTablesAreExportedToOneXMLFile()
 	{
 		string conn = SQLTests.NewDb("CREATE TABLE a (x)", "CREATE TABLE b (y)", "INSERT INTO a VALUES ('1'), ('2')", "INSERT INTO b VALUES ('3')");
-		string file = TempFile(".xml");
+		string file = SQLTests.TempFile(".xml");
 		new export().xml(new List<string> { "a", "b" }, file, new DBconnection { conn1 = conn });
 		DataSet read = new DataSet();
 		read.ReadXml(file);
@@ -104,7 +99,7 @@ public class FormTests
 	[Fact]
 	public void FileIsPickedByType()
 	{
-		string file = TempFile(".xml");
+		string file = SQLTests.TempFile(".xml");
 		File.WriteAllText(file, "<a/>");
 		Dialog.Answer("Open", file);
 		Assert.Equal(file, IO.OpenFile(IO._FileType._XML));

@@ -13,10 +13,15 @@ using Xunit;
 
 public class SQLTests
 {
+	public static string TempFile(string extension)
+	{
+		return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
+	}
+
 	// A connection string for a new SQLite file in the temp folder, with the statements run on it.
 	public static string NewDb(params string[] statements)
 	{
-		string conn = "Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+		string conn = "Data Source=" + TempFile(".db");
 		foreach (string statement in statements)
 			Assert.Equal("", SQL.Execute(statement, conn));
 		return conn;
@@ -72,7 +77,7 @@ public class SQLTests
 	[Fact]
 	public void CreateSQLiteMakesTheChosenFile()
 	{
-		string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+		string file = TempFile(".db");
 		Dialog.Answer("Save", file);
 		Assert.Equal("Data Source=" + file, SQL.CreateSQLite());
 		Assert.True(File.Exists(file));
