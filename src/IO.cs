@@ -74,23 +74,19 @@ public class IO
     }
 
     /// <summary>
-    /// Copies 256 bytes per read until Read returns 0, then closes both streams. Any exception is
-    /// swallowed, and on that path neither stream is closed.
+    /// Copies 256 bytes per read until Read returns 0, then closes both streams. Any exception
+    /// reaches the caller, and on that path neither stream is closed.
     /// </summary>
     public static void copyStream(Stream source, Stream dest)
     {
-        try
+        int buffSize = 256;
+        byte[] buffer = new byte[buffSize];
+        int bytesRead = source.Read(buffer, 0, buffSize);
+        while (bytesRead > 0)
         {
-            int buffSize = 256;
-            byte[] buffer = new byte[buffSize];
-            int bytesRead = source.Read(buffer, 0, buffSize);
-            while (bytesRead > 0)
-            {
-                dest.Write(buffer, 0, bytesRead);
-                bytesRead = source.Read(buffer, 0, buffSize);
-            }
-            dest.Close(); source.Close();
+            dest.Write(buffer, 0, bytesRead);
+            bytesRead = source.Read(buffer, 0, buffSize);
         }
-        catch (Exception) { };
+        dest.Close(); source.Close();
     }
 }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Data.SQLite;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -72,9 +73,9 @@ public class SQL
 		return failed;
 	}
 
-	public static void DropTable(string table, DBconnection db)
+	public static string DropTable(string table, DBconnection db)
 	{
-		SQL.Execute(string.Format("DROP TABLE {0}", table), db.conn1);
+		return SQL.Execute(string.Format("DROP TABLE {0}", table), db.conn1);
 	}
 
 	public enum CommandType { _UPDATE, _INSERT, _SELECT, _CreateTable };
@@ -113,7 +114,7 @@ public class SQL
 					cols = cols + columns[i].ToString() + ", ";
 					// Strings are quoted with embedded quotes doubled (O'Brien becomes
 					// 'O''Brien'), DBNull becomes NULL, bools become 1 or 0, and anything else is
-					// written with ToString().
+					// written with ToString() in the invariant culture, so numbers keep a decimal point.
 					if (values[i] is string)
 						vals += string.Format("'{0}', ", values[i].ToString().Replace("'", "''"));
 					else if (values[i] is DBNull)
@@ -126,7 +127,7 @@ public class SQL
 							vals += "0, ";
 					}
 					else
-						vals = vals + values[i].ToString() + ", ";
+						vals = vals + Convert.ToString(values[i], CultureInfo.InvariantCulture) + ", ";
 
 				}
 				// Each item added a trailing ", ", so two characters are cut before closing the
@@ -156,7 +157,7 @@ public class SQL
 							setstuff += columns[i].ToString() + " = 0, ";
 					}
 					else
-						setstuff += columns[i].ToString() + " = " + values[i].ToString() + ", ";
+						setstuff += columns[i].ToString() + " = " + Convert.ToString(values[i], CultureInfo.InvariantCulture) + ", ";
 				}
 				setstuff = Text.TrimR(setstuff, 2);
 				command = "UPDATE " + table + " SET " + setstuff + where + ";";
@@ -181,8 +182,11 @@ public class SQL
 				for (int i = 0; i < columns.Count; i++)
 				{
 					// Each values[i] here is a type text such as INTEGER, not data, for example
-					// "id INTEGER".
-					command += columns[i] + " " + values[i];
+					// "id INTEGER". Names with a space get the same brackets as in INSERT.
+					if (columns[i].ToString().Contains(" ") && !columns[i].ToString().Contains("[") && !columns[i].ToString().Contains("`"))
+						command += "[" + columns[i] + "] " + values[i];
+					else
+						command += columns[i] + " " + values[i];
 					if (i != columns.Count - 1)
 						command += ",";
 					else
@@ -208,7 +212,7 @@ public class SQL
 				return "1";
 			return "0";
 		}
-		return value.ToString();
+		return Convert.ToString(value, CultureInfo.InvariantCulture);
 	}
 
 	public static string CreateSQLite()
@@ -281,10 +285,10 @@ public class SQL
 				if (dc.ColumnName != columnname)
 				{
 					if (string.IsNullOrEmpty(Convert2SQLiteDatatype(dc)))
-						oldcols = oldcols + dc.ColumnName + ", ";
+						oldcols = oldcols + "[" + dc.ColumnName + "], ";
 					else
-						oldcols += dc.ColumnName + " " + Convert2SQLiteDatatype(dc) + ", ";
-					newcols = newcols + dc.ColumnName + ", ";
+						oldcols += "[" + dc.ColumnName + "] " + Convert2SQLiteDatatype(dc) + ", ";
+					newcols = newcols + "[" + dc.ColumnName + "], ";
 				}
 			}
 			newcols = Text.TrimR(newcols, 2);

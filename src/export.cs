@@ -11,7 +11,7 @@ public class export
 
 	public string csv(DataGridView DGV, string filename)
 	{
-		StreamWriter writer;
+		StreamWriter writer = null;
 		try
 		{
 			writer = new StreamWriter(filename);
@@ -28,12 +28,11 @@ public class export
 				{
 					try
 					{
-						// Non-string values go out without CSV quoting; a null cell throws, is
-						// caught, and its separator is left out of that line.
+						// Non-string values go out without CSV quoting; a null cell is written empty.
 						if (row.Cells[column.Name].Value is string)
 							oneline = oneline + csvCellFormat(row.Cells[column.Name].Value.ToString()) + ",";
 						else
-							oneline = oneline + row.Cells[column.Name].Value.ToString() + ",";
+							oneline = oneline + Convert.ToString(row.Cells[column.Name].Value) + ",";
 					}
 					catch (Exception) { }
 
@@ -45,6 +44,8 @@ public class export
 		}
 		catch (Exception e)
 		{
+			if (writer != null)
+				writer.Close();
 			return e.Message;
 		}
 	}

@@ -40,7 +40,7 @@ public class FormTests
 	{
 		string file = SQLTests.TempFile(".csv");
 		Assert.Equal("", new export().csv(Grid(new object[] { "a,\"b\"", 3 }, new object[] { null, "" }), file));
-		Assert.Equal(new[] { "name,n", "\"a,\"\"b\"\"\",3", "" }, File.ReadAllLines(file));
+		Assert.Equal(new[] { "name,n", "\"a,\"\"b\"\"\",3", "," }, File.ReadAllLines(file));
 		Assert.NotEqual("", new export().csv(Grid(), "/missing/folder/x.csv"));
 	}
 
@@ -118,5 +118,6 @@ public class FormTests
 		MemoryStream dest = new MemoryStream();
 		IO.copyStream(new MemoryStream(data), dest);
 		Assert.Equal(data, dest.ToArray());
+		Assert.Throws<ObjectDisposedException>(() => IO.copyStream(dest, new MemoryStream()));
 	}
 }

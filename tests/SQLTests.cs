@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -58,9 +59,12 @@ public class SQLTests
 	[Fact]
 	public void BuiltStatementsRun()
 	{
-		string conn = NewDb(SQL.SQL_Builder("p", new ArrayList { "INTEGER", "TEXT", "BOOLEAN" }, new ArrayList { "id", "[first name]", "ok" }, "", SQL.CommandType._CreateTable));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		// Numbers are written with a decimal point where the culture uses a comma.
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		string conn = NewDb(SQL.SQL_Builder("p", new ArrayList { "INTEGER", "TEXT", "BOOLEAN" }, new ArrayList { "id", "first name", "ok" }, "", SQL.CommandType._CreateTable));
 		ArrayList columns = new ArrayList { "id", "first name", "ok" };
-		Assert.Equal("", SQL.Execute(SQL.SQL_Builder("p", new ArrayList { 1, "O'Brien", true }, columns, "", SQL.CommandType._INSERT), conn));
+		Assert.Equal("", SQL.Execute(SQL.SQL_Builder("p", new ArrayList { 1.5, "O'Brien", true }, columns, "", SQL.CommandType._INSERT), conn));
 		Assert.Equal("[first name]", columns[1]);
 		// The list now holds the bracketed name, which stays as it is.
 		Assert.Equal("", SQL.Execute(SQL.SQL_Builder("p", new ArrayList { 2, "Ann", DBNull.Value }, columns, "", SQL.CommandType._INSERT), conn));
@@ -68,8 +72,9 @@ public class SQLTests
 		Assert.Equal("Bo", Scalar(conn, "SELECT [first name] FROM p WHERE id = 2 AND ok = 0"));
 		Assert.Equal("O'Brien", Scalar(conn, SQL.SQL_Builder("p", null, new ArrayList { "`first name`", 3 }, "where ok = 1", SQL.CommandType._SELECT)));
 		Assert.Equal("", SQL.SQL_Builder("p", new ArrayList { 1 }, new ArrayList { "id", "ok" }, "", SQL.CommandType._INSERT));
-		Assert.Equal("", SQL.Execute("INSERT INTO p VALUES (3, " + SQL.FormatValueForSQL("x'y") + ", " + SQL.FormatValueForSQL(DBNull.Value) + ")", conn));
-		Assert.Equal("x'y", Scalar(conn, "SELECT [first name] FROM p WHERE id = 3 AND ok IS NULL"));
+		Assert.Equal("", SQL.Execute("INSERT INTO p VALUES (" + SQL.FormatValueForSQL(3.5) + ", " + SQL.FormatValueForSQL("x'y") + ", " + SQL.FormatValueForSQL(DBNull.Value) + ")", conn));
+		CultureInfo.CurrentCulture = culture;
+		Assert.Equal("x'y", Scalar(conn, "SELECT [first name] FROM p WHERE id = 3.5 AND ok IS NULL"));
 		Assert.Equal("", Text.TrimR("ab", 2));
 		Assert.Equal("a", Text.TrimR("a", 2));
 	}
@@ -104,10 +109,10 @@ public class SQLTests
 	[Fact]
 	public void DeleteColumnKeepsRowsAndOtherColumns()
 	{
-		string conn = NewDb("CREATE TABLE t (id INTEGER, name TEXT, score REAL)", "INSERT INTO t VALUES (1, 'a', 1.5), (2, 'b', 2.5)");
+		string conn = NewDb("CREATE TABLE t (id INTEGER, [full name] TEXT, score REAL)", "INSERT INTO t VALUES (1, 'a', 1.5), (2, 'b', 2.5)");
 		Assert.Equal("", SQL.Execute(SQL.DeleteColumn("t", "score", conn), conn));
-		Assert.Equal(new[] { "id", "name" }, SQL.GetColumns("t", conn).Cast<DataColumn>().Select(c => c.ColumnName));
-		Assert.Equal("a,b", Scalar(conn, "SELECT group_concat(name) FROM t ORDER BY id"));
+		Assert.Equal(new[] { "id", "full name" }, SQL.GetColumns("t", conn).Cast<DataColumn>().Select(c => c.ColumnName));
+		Assert.Equal("a,b", Scalar(conn, "SELECT group_concat([full name]) FROM t ORDER BY id"));
 		Assert.Equal("INTEGER", Scalar(conn, "SELECT type FROM pragma_table_info('t') WHERE name = 'id'"));
 		Assert.Contains("no such table", SQL.DeleteColumn("missing", "x", conn));
 		Assert.Equal("BOOLEAN", SQL.Convert2SQLiteDatatype(new DataColumn("b", typeof(bool))));
