@@ -10,7 +10,7 @@ using System.Windows.Forms;
 
 public class SQL
 {
-	ArrayList keyworks = new ArrayList();
+	ArrayList keywords = new ArrayList();
 
 	public enum Joins
 	{
@@ -26,7 +26,7 @@ public class SQL
 			return;
 		dtst.ReadXml(Application.StartupPath + "\\SQLiteEditor.xml");
 		foreach (DataRow dr in dtst.Tables["Highlights"].Rows)
-			keyworks.Add(dr["Highlight"].ToString());
+			keywords.Add(dr["Highlight"].ToString());
 	}
 
 	public static string Execute(string SQLcommand, string connectionstring)
@@ -355,7 +355,7 @@ public class SQL
 			txtbx.SelectionColor = quotecolour;
 			// Single characters are never made bold; the keyword list holds upper case text, while
 			// the pieces were lowered before the split.
-			if (bit.Length > 1 && !insidequotes && keyworks.Contains(bit.ToUpper()))
+			if (bit.Length > 1 && !insidequotes && keywords.Contains(bit.ToUpper()))
 			{
 				txtbx.SelectionColor = System.Drawing.Color.Blue;
 				txtbx.SelectionFont = f;
