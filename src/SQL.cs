@@ -326,12 +326,11 @@ public class SQL
 	/// </summary>
 	public void contexthighlighting(ref RichTextBox txtbx)
 	{
-		int pos = 0;
 		int oldselectionstart = txtbx.SelectionStart;
 		int oldselectionlength = txtbx.SelectionLength;
 		Regex r = new Regex(@"([\s\(\);,'\[\]`])");
 		string[] textbits = r.Split(txtbx.Text.ToLower());
-		int currentindex = pos;
+		int currentindex = 0;
 		Font f = new Font(txtbx.Font.FontFamily, txtbx.Font.Size, FontStyle.Bold);
 		bool insidequotes = false;
 		Color quotecolour = System.Drawing.Color.Black;
