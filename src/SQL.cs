@@ -278,22 +278,22 @@ public class SQL
 		try
 		{
 			DataColumnCollection cols = SQL.GetColumns(tablename, connectionstring);
-			string oldcols = "";
-			string newcols = "";
+			string columndefinitions = "";
+			string columnnames = "";
 			foreach (DataColumn dc in cols)
 			{
 				if (dc.ColumnName != columnname)
 				{
 					if (string.IsNullOrEmpty(Convert2SQLiteDatatype(dc)))
-						oldcols = oldcols + "[" + dc.ColumnName + "], ";
+						columndefinitions = columndefinitions + "[" + dc.ColumnName + "], ";
 					else
-						oldcols += "[" + dc.ColumnName + "] " + Convert2SQLiteDatatype(dc) + ", ";
-					newcols = newcols + "[" + dc.ColumnName + "], ";
+						columndefinitions += "[" + dc.ColumnName + "] " + Convert2SQLiteDatatype(dc) + ", ";
+					columnnames = columnnames + "[" + dc.ColumnName + "], ";
 				}
 			}
-			newcols = Text.TrimR(newcols, 2);
-			oldcols = Text.TrimR(oldcols, 2);
-			sql = string.Format("BEGIN TRANSACTION;{3}CREATE TEMPORARY TABLE bk1({0});{3}INSERT INTO bk1 SELECT {0} FROM {1};{3}DROP TABLE {1};{3}CREATE TABLE {1}({2});{3}INSERT INTO {1} SELECT {0} FROM bk1;{3}DROP TABLE bk1; COMMIT;", newcols, tablename, oldcols, Environment.NewLine);
+			columnnames = Text.TrimR(columnnames, 2);
+			columndefinitions = Text.TrimR(columndefinitions, 2);
+			sql = string.Format("BEGIN TRANSACTION;{3}CREATE TEMPORARY TABLE bk1({0});{3}INSERT INTO bk1 SELECT {0} FROM {1};{3}DROP TABLE {1};{3}CREATE TABLE {1}({2});{3}INSERT INTO {1} SELECT {0} FROM bk1;{3}DROP TABLE bk1; COMMIT;", columnnames, tablename, columndefinitions, Environment.NewLine);
 		}
 		catch (Exception e)
 		{
