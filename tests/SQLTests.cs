@@ -62,18 +62,25 @@ public class SQLTests
 		CultureInfo culture = CultureInfo.CurrentCulture;
 		// Numbers are written with a decimal point where the culture uses a comma.
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-		string conn = NewDb(SQL.SQL_Builder("p", new ArrayList { "INTEGER", "TEXT", "BOOLEAN" }, new ArrayList { "id", "first name", "ok" }, "", SQL.CommandType._CreateTable));
-		ArrayList columns = new ArrayList { "id", "first name", "ok" };
-		Assert.Equal("", SQL.Execute(SQL.SQL_Builder("p", new ArrayList { 1.5, "O'Brien", true }, columns, "", SQL.CommandType._INSERT), conn));
-		Assert.Equal("[first name]", columns[1]);
-		// The list now holds the bracketed name, which stays as it is.
-		Assert.Equal("", SQL.Execute(SQL.SQL_Builder("p", new ArrayList { 2, "Ann", DBNull.Value }, columns, "", SQL.CommandType._INSERT), conn));
-		Assert.Equal("", SQL.Execute(SQL.SQL_Builder("p", new ArrayList { "Bo", false }, new ArrayList { "first name", "ok" }, "id = 2", SQL.CommandType._UPDATE), conn));
-		Assert.Equal("Bo", Scalar(conn, "SELECT [first name] FROM p WHERE id = 2 AND ok = 0"));
-		Assert.Equal("O'Brien", Scalar(conn, SQL.SQL_Builder("p", null, new ArrayList { "`first name`", 3 }, "where ok = 1", SQL.CommandType._SELECT)));
-		Assert.Equal("", SQL.SQL_Builder("p", new ArrayList { 1 }, new ArrayList { "id", "ok" }, "", SQL.CommandType._INSERT));
-		Assert.Equal("", SQL.Execute("INSERT INTO p VALUES (" + SQL.FormatValueForSQL(3.5) + ", " + SQL.FormatValueForSQL("x'y") + ", " + SQL.FormatValueForSQL(DBNull.Value) + ")", conn));
-		CultureInfo.CurrentCulture = culture;
+		string conn;
+		try
+		{
+			conn = NewDb(SQL.SQL_Builder("p", new ArrayList { "INTEGER", "TEXT", "BOOLEAN" }, new ArrayList { "id", "first name", "ok" }, "", SQL.CommandType._CreateTable));
+			ArrayList columns = new ArrayList { "id", "first name", "ok" };
+			Assert.Equal("", SQL.Execute(SQL.SQL_Builder("p", new ArrayList { 1.5, "O'Brien", true }, columns, "", SQL.CommandType._INSERT), conn));
+			Assert.Equal("[first name]", columns[1]);
+			// The list now holds the bracketed name, which stays as it is.
+			Assert.Equal("", SQL.Execute(SQL.SQL_Builder("p", new ArrayList { 2, "Ann", DBNull.Value }, columns, "", SQL.CommandType._INSERT), conn));
+			Assert.Equal("", SQL.Execute(SQL.SQL_Builder("p", new ArrayList { "Bo", false }, new ArrayList { "first name", "ok" }, "id = 2", SQL.CommandType._UPDATE), conn));
+			Assert.Equal("Bo", Scalar(conn, "SELECT [first name] FROM p WHERE id = 2 AND ok = 0"));
+			Assert.Equal("O'Brien", Scalar(conn, SQL.SQL_Builder("p", null, new ArrayList { "`first name`", 3 }, "where ok = 1", SQL.CommandType._SELECT)));
+			Assert.Equal("", SQL.SQL_Builder("p", new ArrayList { 1 }, new ArrayList { "id", "ok" }, "", SQL.CommandType._INSERT));
+			Assert.Equal("", SQL.Execute("INSERT INTO p VALUES (" + SQL.FormatValueForSQL(3.5) + ", " + SQL.FormatValueForSQL("x'y") + ", " + SQL.FormatValueForSQL(DBNull.Value) + ")", conn));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 		Assert.Equal("x'y", Scalar(conn, "SELECT [first name] FROM p WHERE id = 3.5 AND ok IS NULL"));
 		Assert.Equal("", Text.TrimR("ab", 2));
 		Assert.Equal("a", Text.TrimR("a", 2));
